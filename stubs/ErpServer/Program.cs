@@ -93,7 +93,7 @@ JObject Create(string formId, JToken model, long userId, string status)
     }
     var record = (JObject)given.DeepClone();
     long id = nextId++;
-    string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+    string now = Now();
     record[Key(formId)] = id;
     record[NumberField(formId)] ??= ((string)seed["NUMBERPREFIXES"][formId] ?? formId) + id;
     record["FDOCUMENTSTATUS"] = status;
@@ -122,7 +122,7 @@ JToken Change(string formId, JObject data, string from, string to)
         else
         {
             record["FDOCUMENTSTATUS"] = to;
-            record["FMODIFYDATE"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            record["FMODIFYDATE"] = Now();
         }
     }
     return null;
@@ -246,7 +246,7 @@ void Log(string description)
     {
         ["FID"] = nextId++,
         ["FDESCRIPTION"] = description,
-        ["FDATETIME"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
+        ["FDATETIME"] = Now()
     });
 }
 
@@ -273,6 +273,9 @@ string[] Numbers(JObject data) => data["NUMBERS"] is JArray { Count: > 0 } numbe
     : throw new InvalidOperationException("The numbers are missing.");
 
 string[] List(JToken text) => ((string)text ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+
+// Dates are kept as this text, so that filters and orders compare them as ordinal text.
+string Now() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
 string Text(JToken token) => token is JValue { Value: not null } value ? Convert.ToString(value.Value, CultureInfo.InvariantCulture) : null;
 
