@@ -106,7 +106,8 @@ namespace Kingdee.BOS.WebApi.Client.DataEntify
     }
 
     /// <summary>
-    /// The server's answer: its status and, for a view, the record it found.
+    /// The server's answer: its status and, for a view, the record it found, or for a save or a
+    /// push, the records it made.
     /// </summary>
     public class ResultInfo
     {
