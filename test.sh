@@ -1,7 +1,6 @@
 #!/usr/bin/env bash
 # Builds, starts the stand-in ERP server on 127.0.0.1:8090, runs the tests against it and stops it.
-# DeleteOperate is left out: it deletes a material whose number is the current second, which only a
-# person arranges by hand. The stand-in's output goes to erpserver.log.
+# The stand-in's output goes to erpserver.log.
 set -e
 cd "$(dirname "$0")"
 dotnet build stubs/ErpServer
@@ -13,4 +12,4 @@ for i in $(seq 60); do
     (echo > /dev/tcp/127.0.0.1/8090) 2> /dev/null && break
     sleep 1
 done
-dotnet test 002_KingdeeBOSWebApiClientTestBasicD --no-build --filter "Name!=DeleteOperate"
+dotnet test 002_KingdeeBOSWebApiClientTestBasicD --no-build

@@ -280,12 +280,12 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                 {
                     IsAutoSubmitAndAudit = false
                 }, InvokeMode.Synchronous);
+                Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
             }
             else
             {
-                // This message is collected but never output, so an authentication failure does
-                // not show up.
                 msg.AppendLine("User authentication information is wrong, please check again!");
+                Assert.Fail(msg.ToString());
             }
         }
         #endregion

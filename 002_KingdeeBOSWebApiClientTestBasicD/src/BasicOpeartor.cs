@@ -41,6 +41,7 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                 IsAutoSubmitAndAudit = true
             });
 
+            Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
             if (result.Result.ResponseStatus.IsSuccess)
             {
                 // The view call identifies the material by its number within create organization
@@ -75,6 +76,7 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             });
 
             var  list = new System.Collections.Generic.List<MaterialItem>();
+            Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
             if (result.Result.ResponseStatus.IsSuccess)
             {
                 // The filter is on a fixed creator id, so the row count depends on data already on
@@ -85,8 +87,6 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                     FieldKeys = "FMATERIALID,FNumber,FName,FCREATEDATE,FIsEnable",
                     FilterString = "FCREATORID=104534"
                 });
-                // This assert runs only when the save succeeded, so a failed save leaves the test
-                // passing.
                 Assert.IsTrue(data.Rows.Count > 0);
             }
         }
@@ -111,6 +111,7 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             });
 
             System.Collections.Generic.List<MaterialItem> list = new System.Collections.Generic.List<MaterialItem>();
+            Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
             if (result.Result.ResponseStatus.IsSuccess)
             {
                 // Rows are mapped onto MaterialItem by field key, which is why the extra
@@ -231,11 +232,22 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         public void DeleteOperate()
         {
             K3CloudApi client = new K3CloudApi();
-            // The number comes from the current second, so it matches a material only if one was
-            // created with that exact timestamp.
+            // The demo material to delete is saved and audited here first, in organization "101"
+            // as Material_Add does, so the query below finds it.
             string materialName = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
             string materialNumber = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
             Kingdee.BOS.WebApi.Client.DataEntify.OperatorResult result;
+            result = client.Save("BD_Material", new SaveParam<Kingdee.BOS.WebApi.DataEntities.Material>(new Kingdee.BOS.WebApi.DataEntities.Material
+                {
+                    FCreateOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
+                    FUseOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
+                    FNumber = materialNumber,
+                    FName = materialName
+                })
+            {
+                IsAutoSubmitAndAudit = true
+            });
+            Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
             var resultLis = new System.Collections.Generic.List<Kingdee.BOS.WebApi.DataEntities.ResponseStatus>();
             // Single quotes in the number are doubled so the value stays inside the quoted literal
             // in the filter.
@@ -246,8 +258,6 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                 FieldKeys = "FDocumentStatus",
                 FilterString = strWhere
             });
-            // This indexes the first row without checking the count, so an empty result throws
-            // here.
             string docStatus = resultLis[0].FDocumentStatus;
             // Status "C" is unaudited before deletion, and the result of the unaudit is not
             // checked.
@@ -258,10 +268,10 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                     Numbers = new string[] { materialNumber }
                 });
             }
-            // The delete is scoped to create organization "100".
+            // The delete is scoped to create organization "101", where the demo material is saved.
             result = client.Delete("BD_MATERIAL", new OperateParam()
             {
-                CreateOrgId = "100",
+                CreateOrgId = "101",
                 Numbers = new string[] { materialNumber }
             });
 
