@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 dotnet build stubs/ErpServer
-dotnet build 002_KingdeeBOSWebApiClientTestBasicD
+dotnet build Kingdee.BOS.WebApi.Client.Test
 dotnet stubs/ErpServer/bin/Debug/net10.0/ErpServer.dll > erpserver.log 2>&1 &
 server=$!
 trap 'kill $server' EXIT
@@ -12,4 +12,4 @@ for i in $(seq 60); do
     (echo > /dev/tcp/127.0.0.1/8090) 2> /dev/null && break
     sleep 1
 done
-dotnet test 002_KingdeeBOSWebApiClientTestBasicD --no-build
+dotnet test Kingdee.BOS.WebApi.Client.Test --no-build
