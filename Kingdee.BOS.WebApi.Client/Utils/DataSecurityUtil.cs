@@ -20,14 +20,14 @@ namespace Kingdee.BOS.WebApi.Client.Utils
         /// Decodes the key string first, then RSA-encrypts the text with it; the result is base64
         /// text.
         /// </summary>
-        internal static string CipherText(string proclaimText, String publickeyinfo)
+        internal static string CipherText(string plainText, string publicKeyInfo)
         {
-            string secretText = DoProclaimText(publickeyinfo);
-            return EncryptForJava(proclaimText, secretText);
+            string publicKey = ToPlainText(publicKeyInfo);
+            return EncryptForJava(plainText, publicKey);
         }
 
 
-        private static string DoProclaimText(string cipherText)
+        private static string ToPlainText(string cipherText)
         {
 
             if (cipherText == null || string.IsNullOrWhiteSpace(cipherText))
@@ -42,7 +42,7 @@ namespace Kingdee.BOS.WebApi.Client.Utils
 
             int textBytesLen = textBytes.Length;
 
-            byte[] doProclaimBytes = new byte[textBytesLen / 2];
+            byte[] plainBytes = new byte[textBytesLen / 2];
 
             // Every four bytes (two UTF-16 chars) yield two output bytes, so input length must be
             // a multiple of four or indexing past the end throws.
@@ -64,15 +64,15 @@ namespace Kingdee.BOS.WebApi.Client.Utils
 
                 // Nibbles of the two low bytes are swapped and recombined: low 0x12, high 0x34
                 // give 0x24 and 0x13.
-                doProclaimBytes[i / 2] = Convert.ToByte((low1 | high2));
+                plainBytes[i / 2] = Convert.ToByte(low1 | high2);
 
-                doProclaimBytes[i / 2 + 1] = Convert.ToByte(low2 | high1);
+                plainBytes[i / 2 + 1] = Convert.ToByte(low2 | high1);
 
             }
 
             // Output bytes are read back as UTF-16 big-endian, giving half as many chars as the
             // input.
-            return Encoding.BigEndianUnicode.GetString(doProclaimBytes, 0, doProclaimBytes.Length);
+            return Encoding.BigEndianUnicode.GetString(plainBytes, 0, plainBytes.Length);
         }
 
 
@@ -104,8 +104,7 @@ namespace Kingdee.BOS.WebApi.Client.Utils
             byte[] buffer = Convert.FromBase64String(s);
             Asn1Object.FromByteArray(buffer);
             // Expects a base64 DER SubjectPublicKeyInfo; bad base64 or ASN.1 throws.
-            AsymmetricKeyParameter pubKey = PublicKeyFactory.CreateKey(buffer);
-            return pubKey;
+            return PublicKeyFactory.CreateKey(buffer);
         }
 
     }

@@ -14,7 +14,7 @@ JObject forms = (JObject)seed["FORMS"];
 var sessions = new Dictionary<string, long>();
 long nextId = 1000001;
 using RSA rsa = RSA.Create(2048);
-string publicKeyInfo = Proclaim(Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo()));
+string publicKeyInfo = ToCipherText(Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo()));
 
 var app = WebApplication.Create(args);
 app.MapPost("/{operation}", async (string operation, HttpContext context) =>
@@ -304,4 +304,4 @@ JToken Upper(JToken token) => token switch
 
 // Encodes text the way the client's DataSecurityUtil decodes it: each UTF-16 unit becomes two
 // chars whose low bytes carry its four nibbles in the order the client reads them back.
-string Proclaim(string text) => string.Concat(text.Select(c => new string(new[] { (char)((c & 0xF0) | (c >> 12)), (char)(((c >> 4) & 0xF0) | (c & 0x0F)) })));
+string ToCipherText(string text) => string.Concat(text.Select(c => new string(new[] { (char)((c & 0xF0) | (c >> 12)), (char)(((c >> 4) & 0xF0) | (c & 0x0F)) })));
