@@ -2,6 +2,7 @@ using Kingdee.BOS.WebApi.Client.DataEntify;
 using Kingdee.BOS.WebApi.DataEntities;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System;
+using System.Collections.Generic;
 
 namespace Kingdee.BOS.WebApi.Client.Test.BasicData
 {
@@ -30,10 +31,10 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         {
             K3CloudApi client = new K3CloudApi();
             string materialNumber = "AU" + GenSeq();
-            var result = client.Save("BD_Material", new SaveParam<Kingdee.BOS.WebApi.DataEntities.Material>(new Kingdee.BOS.WebApi.DataEntities.Material
+            var result = client.Save("BD_Material", new SaveParam<Material>(new Material
                 {
-                    FCreateOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "100" },
-                    FUseOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "100" },
+                    FCreateOrgId = new OrgBase() { FNumber = "100" },
+                    FUseOrgId = new OrgBase() { FNumber = "100" },
                     FNumber = materialNumber,
                     FName = "物料名称-" + DateTime.Now.ToString("yyMMddHHmmss")
                 })
@@ -64,10 +65,10 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         {
             K3CloudApi client = new K3CloudApi();
             string materialNumber = "AU" + GenSeq();
-            var result = client.Save("BD_Material", new SaveParam<Kingdee.BOS.WebApi.DataEntities.Material>(new Kingdee.BOS.WebApi.DataEntities.Material
+            var result = client.Save("BD_Material", new SaveParam<Material>(new Material
                 {
-                    FCreateOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "100" },
-                    FUseOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "100" },
+                    FCreateOrgId = new OrgBase() { FNumber = "100" },
+                    FUseOrgId = new OrgBase() { FNumber = "100" },
                     FNumber = materialNumber,
                     FName = "物料名称-" + DateTime.Now.ToString("yyMMddHHmmss")
                 })
@@ -75,7 +76,6 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                 IsAutoSubmitAndAudit = true
             });
 
-            var  list = new System.Collections.Generic.List<MaterialItem>();
             Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
             if (result.Result.ResponseStatus.IsSuccess)
             {
@@ -99,10 +99,10 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         {
             K3CloudApi client = new K3CloudApi();
             string materialNumber = "AU" + GenSeq();
-            var result = client.Save("BD_Material", new SaveParam<Kingdee.BOS.WebApi.DataEntities.Material>(new Kingdee.BOS.WebApi.DataEntities.Material
+            var result = client.Save("BD_Material", new SaveParam<Material>(new Material
                 {
-                    FCreateOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "100" },
-                    FUseOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "100" },
+                    FCreateOrgId = new OrgBase() { FNumber = "100" },
+                    FUseOrgId = new OrgBase() { FNumber = "100" },
                     FNumber = materialNumber,
                     FName = "物料名称-" + DateTime.Now.ToString("yyMMddHHmmss")
                 })
@@ -110,13 +110,12 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                 IsAutoSubmitAndAudit = true
             });
 
-            System.Collections.Generic.List<MaterialItem> list = new System.Collections.Generic.List<MaterialItem>();
             Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
             if (result.Result.ResponseStatus.IsSuccess)
             {
                 // Rows are mapped onto MaterialItem by field key, which is why the extra
                 // FMATERIALID and FCREATEDATE properties exist.
-                list = client.ExecuteBillQuery<MaterialItem>(new QueryParam()
+                var list = client.ExecuteBillQuery<MaterialItem>(new QueryParam()
                 {
                     FormId = "BD_Material",
                     FieldKeys = "FMATERIALID,FNumber,FName,FCREATEDATE,FIsEnable",
@@ -134,7 +133,6 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         public void DemoQuery_Init()
         {
             K3CloudApi client = new K3CloudApi();
-            var clientLst = new System.Collections.Generic.List<ClientInfo>();
             // A fixed date filter makes the result depend on what has been modified on the server
             // since then.
             string strwhere = "FModifyDate>'2019-08-14'";
@@ -156,9 +154,8 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         public void OperateLogQuery_Init()
         {
             K3CloudApi client = new K3CloudApi();
-            var operLst = new System.Collections.Generic.List<OperateLog>();
             string strwhere = "FDATETIME>'2019-08-26'";
-            operLst = client.ExecuteBillQuery<OperateLog>(new QueryParam()
+            var operLst = client.ExecuteBillQuery<OperateLog>(new QueryParam()
             {
                 FieldKeys = "FDescription",
                 FilterString = strwhere,
@@ -180,10 +177,10 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             string materialName = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
             string materialNumber = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
             // This test uses organization "101", unlike the other tests, which use "100".
-            var result = client.Save("BD_Material", new SaveParam<Kingdee.BOS.WebApi.DataEntities.Material>(new Kingdee.BOS.WebApi.DataEntities.Material
+            var result = client.Save("BD_Material", new SaveParam<Material>(new Material
                 {
-                    FCreateOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
-                    FUseOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
+                    FCreateOrgId = new OrgBase() { FNumber = "101" },
+                    FUseOrgId = new OrgBase() { FNumber = "101" },
                     FNumber = materialNumber,
                     FName = materialName
                 })
@@ -201,10 +198,10 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             string materialName = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
             string materialNumber = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
             // A draft is saved without validation, submit or audit.
-            var result = client.Draft("BD_Material", new DraftParam<Kingdee.BOS.WebApi.DataEntities.Material>(new Kingdee.BOS.WebApi.DataEntities.Material
+            var result = client.Draft("BD_Material", new DraftParam<Material>(new Material
                 {
-                    FCreateOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
-                    FUseOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
+                    FCreateOrgId = new OrgBase() { FNumber = "101" },
+                    FUseOrgId = new OrgBase() { FNumber = "101" },
                     FNumber = materialNumber,
                     FName = materialName
                 }));
@@ -236,11 +233,10 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             // as Material_Add does, so the query below finds it.
             string materialName = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
             string materialNumber = "Demo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
-            Kingdee.BOS.WebApi.Client.DataEntify.OperatorResult result;
-            result = client.Save("BD_Material", new SaveParam<Kingdee.BOS.WebApi.DataEntities.Material>(new Kingdee.BOS.WebApi.DataEntities.Material
+            OperatorResult result = client.Save("BD_Material", new SaveParam<Material>(new Material
                 {
-                    FCreateOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
-                    FUseOrgId = new Kingdee.BOS.WebApi.DataEntities.OrgBase() { FNumber = "101" },
+                    FCreateOrgId = new OrgBase() { FNumber = "101" },
+                    FUseOrgId = new OrgBase() { FNumber = "101" },
                     FNumber = materialNumber,
                     FName = materialName
                 })
@@ -248,17 +244,16 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
                 IsAutoSubmitAndAudit = true
             });
             Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
-            var resultLis = new System.Collections.Generic.List<Kingdee.BOS.WebApi.DataEntities.ResponseStatus>();
             // Single quotes in the number are doubled so the value stays inside the quoted literal
             // in the filter.
             string strWhere = string.Format("FNUMBER ='{0}'", materialNumber.Replace("'", "''"));
-            resultLis = client.ExecuteBillQuery<Kingdee.BOS.WebApi.DataEntities.ResponseStatus>(new QueryParam
+            var resultList = client.ExecuteBillQuery<ResponseStatus>(new QueryParam
             {
                 FormId = "BD_MATERIAL",
                 FieldKeys = "FDocumentStatus",
                 FilterString = strWhere
             });
-            string docStatus = resultLis[0].FDocumentStatus;
+            string docStatus = resultList[0].FDocumentStatus;
             // Status "C" is unaudited before deletion, and the result of the unaudit is not
             // checked.
             if (docStatus.Equals("C"))
@@ -288,7 +283,7 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         /// This adds the id and create date fields requested in the query field keys to the base
         /// material.
         /// </summary>
-        public class MaterialItem : Kingdee.BOS.WebApi.DataEntities.Material
+        public class MaterialItem : Material
         {
             public long FMATERIALID { get; set; }
 
