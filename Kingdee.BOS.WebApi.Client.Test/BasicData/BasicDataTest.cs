@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Kingdee.BOS.WebApi.Client;
 using Kingdee.BOS.WebApi.Client.DataEntify;
 using Kingdee.BOS.WebApi.DataEntities;
@@ -68,11 +69,11 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             // employee by staff number. Submit must come before audit.
             if (result.Result.ResponseStatus.IsSuccess)
             {
-                var submitResult = client.Submit("BD_Empinfo", new OperateParam()
+                client.Submit("BD_Empinfo", new OperateParam()
                 {
                     Numbers = new string[] { staffNumber }
                 });
-                var aduitResult = client.Aduit("BD_Empinfo", new OperateParam()
+                client.Aduit("BD_Empinfo", new OperateParam()
                 {
                     Numbers = new string[] { staffNumber }
                 });
@@ -156,12 +157,12 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             // outcomes are ignored.
             if (result.Result.ResponseStatus.IsSuccess)
             {
-                var submitResult = client.Submit("BD_NEWSTAFF", new OperateParam()
+                client.Submit("BD_NEWSTAFF", new OperateParam()
                 {
                     Numbers = new string[] { staffNumber }
                 });
 
-                var aduitResult = client.Aduit("BD_NEWSTAFF", new OperateParam()
+                client.Aduit("BD_NEWSTAFF", new OperateParam()
                 {
                     Numbers = new string[] { staffNumber }
                 });
@@ -179,7 +180,7 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             var result = client.Save("BD_OPERATOR", new SaveParam<OperatorData>(new OperatorData()
                 {
                     FOperatorType = "XSY",
-                    FEntity = new System.Collections.Generic.List<FEntityItem>()
+                    FEntity = new List<FEntityItem>()
                     {
                         new FEntityItem(){
                             FOperatorType_ETY="XSY",
@@ -217,12 +218,12 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         public void NewBatchAPI_Init()
         {
             K3CloudApi client = new K3CloudApi();
-            var nmaterial = new System.Collections.Generic.List<Material>();
+            var materials = new List<Material>();
             // Each item calls GenSeq twice, so the counter goes up by 40 over this loop and the
             // number and name of an item end with different suffixes.
             for (int i = 0; i < 20; i++)
             {
-                nmaterial.Add(new Material
+                materials.Add(new Material
                 {
                     FCreateOrgId = new OrgBase() { FNumber = "100" },
                     FUseOrgId = new OrgBase() { FNumber = "100" },
@@ -234,7 +235,7 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             // All 20 materials go in one synchronous BatchSave call, and only the overall status
             // is checked.
             var result = client.BatchSave("BD_Material",
-                new BatchSave<Material>(nmaterial), InvokeMode.Synchronous);
+                new BatchSave<Material>(materials), InvokeMode.Synchronous);
 
             Assert.IsTrue(result.Result.ResponseStatus.IsSuccess);
         }
@@ -264,8 +265,8 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
             K3CloudApi client = new K3CloudApi();
             var msg = new System.Text.StringBuilder();
             //判断是否认证 
-            var btt = client.CheckAuthInfo();
-            if (btt.ResponseStatus.IsSuccess)
+            var authInfo = client.CheckAuthInfo();
+            if (authInfo.ResponseStatus.IsSuccess)
             {
                 string materialNumber = "zdemo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
                 string materialName = "zdemo物料名称-" + DateTime.Now.ToString("yyMMddHHmmss");
@@ -295,7 +296,7 @@ namespace Kingdee.BOS.WebApi.Client.Test.BasicData
         {
             K3CloudApi client = new K3CloudApi();
             string materialNumber = "No0827";
-            System.Collections.Generic.List<FSaleOrderEntryItem> aryOrderEntry = new System.Collections.Generic.List<FSaleOrderEntryItem>();
+            List<FSaleOrderEntryItem> aryOrderEntry = new List<FSaleOrderEntryItem>();
             // The loop runs exactly once, which gives a single order line.
             for (int i = 0; i < 1; i++)
             {
